@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Mvc.Formatters;
 using Microsoft.Extensions.DependencyInjection;
 using net.syreRa.Filters;
 using net.syreRa.WebApi.Filters;
+using net.syreRa.WebApi.Repository;
 using System.Buffers;
 using System.Text;
 using ApiObsoleteActionFilter = net.syreRa.WebApi.Filters.ObsoleteActionFilter;
@@ -16,9 +17,12 @@ namespace net.syreRa.WebApi.FrameworkExtensions
             _ = services.AddControllers(option =>
               {
                   option.Filters.Add<ValidationFilter>();
+                  option.Filters.Add<ExceptionFilterAttribute>();
+                  option.Filters.Add<ApiTimerFilter>();
               }).AddJsonOptions(options =>
               {
                   options.JsonSerializerOptions.DefaultIgnoreCondition = System.Text.Json.Serialization.JsonIgnoreCondition.WhenWritingNull;
+                  options.JsonSerializerOptions.UnknownTypeHandling = System.Text.Json.Serialization.JsonUnknownTypeHandling.JsonNode;
               });
 
             _ = services.AddMvc(options =>
@@ -29,6 +33,7 @@ namespace net.syreRa.WebApi.FrameworkExtensions
               });
 
             _ = services.AddSingleton<ApiObsoleteActionFilter>();
+            _ = services.AddSingleton<EventService>();
             return services;
         }
     }
