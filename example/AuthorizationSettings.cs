@@ -18,6 +18,16 @@ namespace Example
         /// <summary> 用户拥有的控制器动作权限 </summary>
         public List<Permission> Permissions { get; set; } = [];
 
+        /// <summary> 可登录的用户，密码以 PasswordHasher 的哈希保存 </summary>
+        public List<User> Users { get; set; } = [];
+
+        public class User
+        {
+            public int Id { get; set; }
+            public string Name { get; set; } = string.Empty;
+            public string PasswordHash { get; set; } = string.Empty;
+        }
+
         public class Permission
         {
             public int UserId { get; set; }

@@ -1,5 +1,6 @@
 using Example;
 using Microsoft.AspNetCore.Authentication.BearerToken;
+using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Authorization;
 using Microsoft.OpenApi.Models;
@@ -35,12 +36,19 @@ _ = app.UseAuthentication();
 _ = app.UseAuthorization();
 _ = app.UseSwagger();
 
-// 登录：签发带有 NameIdentifier 与 Name 声明的 bearer token
-_ = app.MapPost("/login", (int userId, string name) => Results.SignIn(
-    new ClaimsPrincipal(new ClaimsIdentity(
-        [new Claim(ClaimTypes.NameIdentifier, userId.ToString()), new Claim(ClaimTypes.Name, name)],
-        BearerTokenDefaults.AuthenticationScheme)),
-    authenticationScheme: BearerTokenDefaults.AuthenticationScheme));
+// 登录：核对用户名与密码后签发带有 NameIdentifier 与 Name 声明的 bearer token
+_ = app.MapPost("/login", (LoginRequest login, AuthorizationSettings settings) =>
+    settings.Users.FirstOrDefault(u => u.Name == login.Name) is { } user
+    && new PasswordHasher<AuthorizationSettings.User>().VerifyHashedPassword(user, user.PasswordHash, login.Password ?? string.Empty) != PasswordVerificationResult.Failed
+        ? Results.SignIn(
+            new ClaimsPrincipal(new ClaimsIdentity(
+                [new Claim(ClaimTypes.NameIdentifier, user.Id.ToString()), new Claim(ClaimTypes.Name, user.Name)],
+                BearerTokenDefaults.AuthenticationScheme)),
+            authenticationScheme: BearerTokenDefaults.AuthenticationScheme)
+        : Results.Unauthorized());
 _ = app.MapControllers();
 
 app.Run();
+
+/// <summary> 登录请求 </summary>
+record LoginRequest(string Name = "", string Password = "");

@@ -16,10 +16,10 @@ namespace Tests.WebApi
     /// </summary>
     public class ExampleServiceTests(WebApplicationFactory<Program> factory) : IClassFixture<WebApplicationFactory<Program>>
     {
-        private async Task<HttpClient> SignInAsync(int userId, string name)
+        private async Task<HttpClient> SignInAsync()
         {
             var client = factory.CreateClient();
-            var login = await (await client.PostAsync($"/login?userId={userId}&name={name}", null)).Content.ReadFromJsonAsync<JsonElement>();
+            var login = await (await client.PostAsJsonAsync("/login", new { name = "alice", password = "alice-password" })).Content.ReadFromJsonAsync<JsonElement>();
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", login.GetProperty("accessToken").GetString());
             return client;
         }
@@ -50,7 +50,7 @@ namespace Tests.WebApi
         {
             Assert.Equal(HttpStatusCode.Unauthorized, (await factory.CreateClient().GetAsync("/api/Demo/me")).StatusCode);
 
-            var data = (await JsonAsync(await (await SignInAsync(2, "alice")).GetAsync("/api/Demo/me"))).GetProperty("data");
+            var data = (await JsonAsync(await (await SignInAsync()).GetAsync("/api/Demo/me"))).GetProperty("data");
 
             Assert.Equal(2, data.GetProperty("userId").GetInt32());
             Assert.False(data.GetProperty("isAdmin").GetBoolean());
@@ -59,9 +59,18 @@ namespace Tests.WebApi
         }
 
         [Fact]
+        public async Task Login_WrongPasswordOrUnknownUser_401()
+        {
+            var client = factory.CreateClient();
+
+            Assert.Equal(HttpStatusCode.Unauthorized, (await client.PostAsJsonAsync("/login", new { name = "bob", password = "alice-password" })).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, (await client.PostAsJsonAsync("/login", new { name = "ThisIsSystemUser", password = "" })).StatusCode);
+        }
+
+        [Fact]
         public async Task Search_WithBadPage_Answers400NamingPage()
         {
-            var response = await (await SignInAsync(2, "alice")).GetAsync("/api/Demo/search?page=abc");
+            var response = await (await SignInAsync()).GetAsync("/api/Demo/search?page=abc");
             var body = await JsonAsync(response);
 
             Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
@@ -77,7 +86,7 @@ namespace Tests.WebApi
             const string key = "ObsoleteApi:Demo:Old(Old)";
             _ = await db.KeyDeleteAsync(key);
 
-            var response = await (await SignInAsync(2, "alice")).GetAsync("/api/Demo/old");
+            var response = await (await SignInAsync()).GetAsync("/api/Demo/old");
 
             Assert.Equal("obsolete", Assert.Single(response.Headers.GetValues("obsolete")));
             _ = await EntryAsync(db, key, "api/Demo/old");
@@ -89,28 +98,29 @@ namespace Tests.WebApi
             var db = Redis();
             _ = await db.KeyDeleteAsync("ApiLogger");
 
-            _ = await (await SignInAsync(2, "alice")).GetAsync("/api/Demo/search?key=x");
+            _ = await (await SignInAsync()).GetAsync("/api/Demo/search?key=x");
 
             var entry = await EntryAsync(db, "ApiLogger", "api/Demo/search");
             Assert.Equal(("Demo", "Search"), (entry.GetProperty("controller").GetString(), entry.GetProperty("action").GetString()));
         }
 
         [Fact]
-        public async Task ThrowingAction_Answers500WithMessage()
+        public async Task ThrowingAction_Answers500WithoutExceptionDetails()
         {
-            var response = await (await SignInAsync(2, "alice")).GetAsync("/api/Demo/fail");
+            var response = await (await SignInAsync()).GetAsync("/api/Demo/fail");
             var body = await JsonAsync(response);
 
             Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
             Assert.False(body.GetProperty("success").GetBoolean());
             Assert.Equal(500, body.GetProperty("code").GetInt32());
-            Assert.Equal("演示异常", body.GetProperty("message").GetString());
+            Assert.Equal("服务错误", body.GetProperty("message").GetString());
+            Assert.False(body.TryGetProperty("error", out _));
         }
 
         [Fact]
         public async Task TextPlainBody_ComesBackAsSent()
         {
-            var response = await (await SignInAsync(2, "alice")).PostAsync("/api/Demo/echo", new StringContent("hello 你好", Encoding.UTF8, "text/plain"));
+            var response = await (await SignInAsync()).PostAsync("/api/Demo/echo", new StringContent("hello 你好", Encoding.UTF8, "text/plain"));
 
             Assert.Equal("hello 你好", (await JsonAsync(response)).GetProperty("data").GetString());
         }
@@ -118,7 +128,7 @@ namespace Tests.WebApi
         [Fact]
         public async Task Task_RightSignParsedAlsoAsXml_WrongSign401()
         {
-            var client = await SignInAsync(2, "alice");
+            var client = await SignInAsync();
             const string body = """{"name":"job","count":3}""";
             var sign = Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes($"report:1700000000:report-secret:{body}:report-secret:0.5")));
             HttpRequestMessage Request(string sign) => new(HttpMethod.Post, $"/api/Demo/task?taskKey=report&time=1700000000&noise=0.5&sign={sign}")
@@ -140,7 +150,7 @@ namespace Tests.WebApi
         [Fact]
         public async Task Conditions_ValidSucceeds_UnknownOperator400()
         {
-            var client = await SignInAsync(2, "alice");
+            var client = await SignInAsync();
             Task<HttpResponseMessage> Post(string op) => client.PostAsync("/api/Demo/conditions", new StringContent(
                 $$"""{"conditions":[{"field":"name","operator":"{{op}}","result":"x"}],"result":1}""", Encoding.UTF8, "application/json"));
 

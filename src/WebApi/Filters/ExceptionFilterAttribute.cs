@@ -10,7 +10,9 @@ namespace net.syreRa.WebApi.Filters
         public override void OnException(ExceptionContext context)
         {
 
-            context.Result = new OkObjectResult(new { success = false, code = StatusCodes.Status500InternalServerError, message = context.Exception.Message, error = context.Exception.StackTrace })
+            // 异常详情只写入日志，不返回给调用方
+            context.HttpContext.RequestServices.GetRequiredService<ILogger<ExceptionFilterAttribute>>().LogError(context.Exception, "未处理的异常");
+            context.Result = new OkObjectResult(new { success = false, code = StatusCodes.Status500InternalServerError, message = "服务错误" })
             {
                 StatusCode = StatusCodes.Status500InternalServerError
             };
