@@ -7,15 +7,15 @@ namespace net.syreRa.WebApi.Filters
 {
     public class ApiTimerFilter(EventService eventService) : IActionFilter
     {
-        private readonly EventService lm = eventService;
+        private readonly EventService eventService = eventService;
         public const string EventKey = "ApiLogger";
 
         public void OnActionExecuted(ActionExecutedContext context)
         {
-            Timmer.Stop();
+            Timer.Stop();
             var actionDescriptor = (ControllerActionDescriptor)context.ActionDescriptor;
 
-            _ = lm.FireAsync(EventKey, new EventData
+            _ = eventService.FireAsync(EventKey, new EventData
             {
                 Service = GetService(actionDescriptor.DisplayName?.Trim()),
                 Controller = actionDescriptor.ControllerName,
@@ -23,7 +23,7 @@ namespace net.syreRa.WebApi.Filters
                 DisplayName = actionDescriptor.DisplayName,
                 Route = actionDescriptor.AttributeRouteInfo?.Template ?? string.Empty,
                 Start = begin,
-                Elapsed = Timmer.Elapsed
+                Elapsed = Timer.Elapsed
             });
         }
         private static string GetService(string str)
@@ -41,13 +41,13 @@ namespace net.syreRa.WebApi.Filters
 
 
 
-        private readonly Stopwatch Timmer = new();
+        private readonly Stopwatch Timer = new();
         private DateTime begin;
 
         public void OnActionExecuting(ActionExecutingContext context)
         {
             begin = DateTime.UtcNow;
-            Timmer.Start();
+            Timer.Start();
         }
 
 

@@ -9,7 +9,7 @@ namespace net.syreRa.WebApi.Filters
 {
     public class ObsoleteActionFilter(RedisClient redisClient) : IActionFilter
     {
-        RedisClient ln = redisClient;
+        RedisClient redisClient = redisClient;
 
 
         public void OnActionExecuted(ActionExecutedContext context)
@@ -31,7 +31,7 @@ namespace net.syreRa.WebApi.Filters
             if (obsoleteAttr == null) return;
             Console.WriteLine(context.ActionDescriptor.DisplayName + " 过期：" + obsoleteAttr.Message);
 
-            _ = ln.EnqueueAsync($"ObsoleteApi:{actionDescriptor.ControllerName}:{actionDescriptor.ActionName}({actionDescriptor.MethodInfo.Name})", new
+            _ = redisClient.EnqueueAsync($"ObsoleteApi:{actionDescriptor.ControllerName}:{actionDescriptor.ActionName}({actionDescriptor.MethodInfo.Name})", new
             {
                 Date = DateTime.UtcNow,
                 Route = actionDescriptor.AttributeRouteInfo?.Template,
