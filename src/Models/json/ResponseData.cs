@@ -65,7 +65,7 @@ namespace net.syreRa.Models.json
         /// <returns></returns>
         public static ResponseData BadRequest<T>(string paramName, T rawValue, string errorMessage)
         {
-            return (ResponseData)new ResponseData<object>
+            return new ResponseData<object>
             {
                 Success = false,
                 Code = 400,
@@ -480,7 +480,7 @@ namespace net.syreRa.Models.json
             return new ResponseData<T>
             {
                 Success = r.Success,
-                Data = r.Data is T ? (T)r.Data : default,
+                Data = r.Data is T data ? data : default,
                 Code = r.Code,
                 Message = r.Message,
             };
@@ -506,6 +506,6 @@ namespace net.syreRa.Models.json
             ? Data != null ? Data.GetHashCode() : true.GetHashCode() // 成功返回数据或真
             : Code == 0 ? (Message?.GetHashCode() ?? 0) : Code.GetHashCode(); // 失败，返回代码或错误信息
         }
+        #endregion
     }
-    #endregion
 }
