@@ -36,8 +36,8 @@ namespace net.syreRa.Models.Request
                 return (httpCode, ResponseData<T>.Error(result));
             var body = result.Data;
             if (!body.TryDeserialize<T>(out T req))
-                return (400, ResponseData<T>.Error("参数错误"));
-            return (200, ResponseData<T>.Ok(req));
+                return (StatusCodes.Status400BadRequest, ResponseData<T>.Error("参数错误"));
+            return (StatusCodes.Status200OK, ResponseData<T>.Ok(req));
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace net.syreRa.Models.Request
                 || string.IsNullOrWhiteSpace(Noise)
                 || Time == 0
                 || string.IsNullOrWhiteSpace(TaskKey))
-                return (400, ResponseData.Error("参数错误"));
+                return (StatusCodes.Status400BadRequest, ResponseData.Error("参数错误"));
             string body = string.Empty;
             try
             {
@@ -62,15 +62,15 @@ namespace net.syreRa.Models.Request
             }
             catch (Exception ex)
             {
-                return (500, ResponseData.Error(ex.Message));
+                return (StatusCodes.Status500InternalServerError, ResponseData.Error(ex.Message));
             }
 
             if (string.IsNullOrWhiteSpace(body))
-                return (400, ResponseData.Error("参数错误"));
+                return (StatusCodes.Status400BadRequest, ResponseData.Error("参数错误"));
             if (!CheckSign(this, body, secret))
-                return (401, ResponseData.Error("认证失败"));
+                return (StatusCodes.Status401Unauthorized, ResponseData.Error("认证失败"));
 
-            return (200, ResponseData.Ok(body));
+            return (StatusCodes.Status200OK, ResponseData.Ok(body));
         }
 
         /// <summary>

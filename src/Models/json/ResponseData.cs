@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Http;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -68,7 +69,7 @@ namespace net.syreRa.Models.json
             return new ResponseData<object>
             {
                 Success = false,
-                Code = 400,
+                Code = StatusCodes.Status400BadRequest,
                 Message = "输入参数错误",
                 Data = new (string, T, string)[] { new(paramName, rawValue, errorMessage) }
             };
@@ -131,7 +132,7 @@ namespace net.syreRa.Models.json
             return new ResponseData<TResult>
             {
                 Success = false,
-                Code = 404,
+                Code = StatusCodes.Status404NotFound,
                 Message = "Not Found",
             };
         }
@@ -208,11 +209,11 @@ namespace net.syreRa.Models.json
         }
         public static ResponseData NotImplemented()
         {
-            return Error("未实现", code: 500);
+            return Error("未实现", code: StatusCodes.Status500InternalServerError);
         }
         public static Task<ResponseData> NotImplementedAsync()
         {
-            return Task.FromResult(Error("未实现", code: 500));
+            return Task.FromResult(Error("未实现", code: StatusCodes.Status500InternalServerError));
         }
         #endregion
     }

@@ -124,7 +124,7 @@ namespace net.syreRa.WebApi.Controller
 
         protected async Task<IActionResult> NotImplementedAsync()
         {
-            return await ErrorAsync("未实现", 404);
+            return await ErrorAsync("未实现", StatusCodes.Status404NotFound);
         }
 
         protected async Task<IActionResult> ErrorAsync(string message, int code = -1)
