@@ -29,11 +29,11 @@ namespace net.syreRa.Models.Request
         /// <returns>计算后的跳过记录数</returns>
         public int Skip()
         {
-            // 确保页码至少为1，存入变量s
-            var s = Math.Max(1, (Page ?? 1));
+            // 确保页码至少为1
+            var page = Math.Max(1, Page ?? 1);
 
             // 确保每页大小至少为1，然后与跳过的页数相乘得到需要跳过的总记录数
-            return (s - 1) * Math.Max(1, (PageSize ?? 10));
+            return (page - 1) * Math.Max(1, PageSize ?? 10);
         }
 
         /// <summary>

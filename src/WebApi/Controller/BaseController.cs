@@ -69,7 +69,7 @@ namespace net.syreRa.WebApi.Controller
                     StatusCodes.Status500InternalServerError,
                     new { success = false, message = "服务错误" }
                 );
-            };
+            }
 
             return Ok(new
             {
